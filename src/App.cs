@@ -1,0 +1,6 @@
+namespace update
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}

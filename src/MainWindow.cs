@@ -11,6 +11,11 @@ namespace update
     /// </summary>
     public partial class MainWindow : Window
     {
+        /// <summary>
+        /// Set by UpdateFile when a file could not be updated.
+        /// </summary>
+        private static bool _fileFailed;
+
         public MainWindow()
         {
             InitializeComponent();
@@ -82,10 +87,10 @@ namespace update
                     i++;
                     Thread.Sleep(200);
                 }
-                // UpdateFile swallows its own errors, so one bad file does not stop the rest, and
-                // success is still reported.
+                // UpdateFile catches its own errors, so one bad file does not stop the rest; it is
+                // still reported as a failed update.
                 Program.UpdateFiles.ForEach(UpdateFile);// 遍历需要更新的文件并更新该文件
-                originalThreadCallBack(true);
+                originalThreadCallBack(!_fileFailed);
             }
             catch
             {
@@ -127,7 +132,7 @@ namespace update
             }
             catch
             {
-                // ignored
+                _fileFailed = true;
             }
         }
     }

@@ -36,9 +36,9 @@ namespace update
                 app.InitializeComponent();
                 app.Run();
             }
-            if (args[0] == "AddAutoStart")
+            if (args[0] == "AddAutoStart" && args.Length > 2)
             {
-                // This reads a third argument, and args[1] and args[2] are joined with a single
+                // This needs a third argument, and args[1] and args[2] are joined with a single
                 // space into the Run value.
                 UpdateRegistry(args[1] + @" " + args[2]);
             }

@@ -40,7 +40,7 @@ namespace update
             {
                 // This needs a third argument, and args[1] and args[2] are joined with a single
                 // space into the Run value.
-                UpdateRegistry(args[1] + @" " + args[2]);
+                UpdateRegistry(args[1] + " " + args[2]);
             }
             if (args[0] == "RemoveAutoStart")
             {
